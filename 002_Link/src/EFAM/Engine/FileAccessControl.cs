@@ -5,8 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Net.NetworkInformation;
 
-using Link.Core.Runtime.InteropServices;
-using Link.Core.Collections.Generic;
 using Link.EFAM.Core;
 
 namespace Link.EFAM.Engine

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Security;
 using System.Security.Permissions;
 
-using Link.Core.Runtime.InteropServices;
 using Link.EFAM.Common;
 
 namespace Link.EFAM.Engine

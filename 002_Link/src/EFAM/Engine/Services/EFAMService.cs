@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Link.Core;
 using Link.Core.Net;
 using Link.Core.Security.Cryptography;
 using Link.EFAM.Engine.InternalServices;
