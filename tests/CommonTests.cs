@@ -3,8 +3,6 @@ using Link.EFAM.Common;
 using Link.EFAM.Engine.Services;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Link.EFAM.Tests
 {
     public class CommonTests

@@ -67,8 +67,8 @@ namespace Link.EFAM.Engine
             {
                 int kindv = (int)value;
 
-                // Only kind values 0 to 5 are accepted.
-                if (kindv < 0 || kindv >= 6)   
+                // Every value that ProcessKind defines is accepted.
+                if (!Enum.IsDefined(typeof(ProcessKind), value))
                     throw new InvalidEnumArgumentException("value", kindv, typeof(ProcessKind));
 
                 m_kind = value;
