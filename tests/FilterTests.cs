@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Link.EFAM.Common;
 using Link.EFAM.Core;
@@ -13,12 +14,21 @@ using Xunit;
 
 namespace Link.EFAM.Tests
 {
+    [Collection("Engine")]
     public class FilterTests
     {
-        internal class Behavior : IAccessControlBehavior
+        private readonly AdapterFixture m_engine;
+
+        public FilterTests(AdapterFixture engine)
+        {
+            m_engine = engine;
+        }
+
+        public class Behavior : IAccessControlBehavior
         {
             public List<string> Activated;
-            public bool ActiveWhenActivated;
+            public FacFilterOperator Operator;
+            public bool ConnectedWhenActivated;
             public Action<FileAccessRights, ProcessInfo, string> OnRights = delegate { };
             public bool Report = true;
             public Action<ProcessInfo> OnLog = delegate { };
@@ -26,7 +36,7 @@ namespace Link.EFAM.Tests
             public void OnActivate(List<string> shareNames)
             {
                 Activated = shareNames;
-                ActiveWhenActivated = FacFilterOperator.Active != null;
+                ConnectedWhenActivated = Operator != null && Operator.IsConnected;
             }
 
             public void OnGetPermissions(FileAccessRights permission, ProcessInfo processInfo, string path, bool isDir)
@@ -63,11 +73,24 @@ namespace Link.EFAM.Tests
             return id;
         }
 
+        [DllImport("libc")]
+        private static extern int kill(int pid, int signal);
+
+        /// <summary>
+        /// Kills without a Process object: Mono delivers exits one watched process after another,
+        /// so waiting on a kill command would take as long as an Exited event.
+        /// </summary>
         internal static void Stop(int id)
         {
-            Process.Start("kill", id.ToString()).WaitForExit();
+            kill(id, 9);
             for (int i = 0; i < 250 && Directory.Exists("/proc/" + id); i++)
                 Thread.Sleep(20);
+        }
+
+        private static FacFilterOperator OperatorOf(FileAccessControl control)
+        {
+            return (FacFilterOperator)typeof(FileAccessControl)
+                .GetField("m_fltOperator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control);
         }
 
         [Fact]
@@ -75,18 +98,19 @@ namespace Link.EFAM.Tests
         {
             var credential = new Credential { ServerUrl = new Uri("http://127.0.0.1:1/"), UserId = "u", UseRecycleBin = true };
             var fac = new FileAccessControl(credential);
-            var behavior = new Behavior();
+            var behavior = new Behavior { Operator = OperatorOf(fac) };
             fac.Behavior = behavior;
             var shares = new List<string> { "/srv/share", "/srv/docs" };
 
             fac.Activate(shares);
             FacFilterOperator op = FacFilterOperator.Active;
+            Assert.Same(behavior.Operator, op);
             var adapter = Assert.IsType<FacFilterAdapter>(op.Adapter);
             int exited = 0;
             adapter.WorkersExited += delegate { exited++; };
 
             Assert.Same(shares, behavior.Activated);
-            Assert.False(behavior.ActiveWhenActivated);
+            Assert.False(behavior.ConnectedWhenActivated);
             Assert.Same(behavior, adapter.Behavior);
             Assert.True(op.IsConnected && op.IsActivated && op.IsMsOfficeCacheSet);
             Assert.Equal(shares.ToArray(), op.RemotePaths);
@@ -105,8 +129,15 @@ namespace Link.EFAM.Tests
             Assert.True(op.UseRecycleBin);
             Assert.False(op.AllowSaveAs);
 
+            var seen = new List<ProcessInfo>();
+            behavior.Report = false;
+            behavior.OnLog = seen.Add;
+            adapter.WriteLog(Process.GetCurrentProcess().Id, "/srv/share/a.txt", "", FileAction.Open);
             fac.Deactivate();
             fac.Deactivate();
+            adapter.WriteLog(Process.GetCurrentProcess().Id, "/srv/share/a.txt", "", FileAction.Open);
+            // The table was cleared, so the process was looked up anew.
+            Assert.NotSame(seen[0], seen[1]);
             Assert.False(op.IsConnected);
             Assert.Null(FacFilterOperator.Active);
             Assert.Equal(1, exited);
@@ -116,8 +147,7 @@ namespace Link.EFAM.Tests
         public void FailedActivationLeavesFilterDisconnected()
         {
             var fac = new FileAccessControl(new Credential { ServerUrl = new Uri("http://127.0.0.1:1/"), UserId = "u" });
-            var op = (FacFilterOperator)typeof(FileAccessControl)
-                .GetField("m_fltOperator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fac);
+            var op = OperatorOf(fac);
 
             Assert.Throws<ArgumentException>(() => fac.Activate(new List<string> { "/srv/share", "" }));
             Assert.False(op.IsConnected);
@@ -128,46 +158,22 @@ namespace Link.EFAM.Tests
         [Fact]
         public void AdapterTracksProcesses()
         {
-            int before = StartProgram("cmd.exe");
-            var fac = new FileAccessControl(new Credential { ServerUrl = new Uri("http://127.0.0.1:1/"), UserId = "u" });
-            var behavior = new Behavior { Report = false };
-            var seen = new List<ProcessInfo>();
-            behavior.OnLog = delegate (ProcessInfo info) { seen.Add(info); };
-            fac.Behavior = behavior;
-            fac.Activate(new List<string> { "/srv/share" });
-            var adapter = (FacFilterAdapter)FacFilterOperator.Active.Adapter;
-            int exited = 0;
-            adapter.WorkersExited += delegate { exited++; };
+            IFacFilterAdapter adapter = m_engine.Adapter;
             int created = StartProgram("cmd.exe");
             int gone = StartProgram("explorer.exe");
-            try
-            {
-                // Registered when the workers started, so still known after it exits.
-                Stop(before);
-                Assert.Equal(ProcessKind.CommandPrompt, adapter.GetProcessKind(before));
 
-                var e = new ProcessCreatedEventArgs(created);
-                adapter.OnProcessCreated(e);
-                Assert.Equal(ProcessKind.CommandPrompt, e.Kind);
-                Assert.Equal(ProcessKind.CommandPrompt, adapter.GetProcessKind(created));
+            // Registered when the workers started, so still known after it exits.
+            Stop(m_engine.Before);
+            Assert.Equal(ProcessKind.CommandPrompt, adapter.GetProcessKind(m_engine.Before));
 
-                Stop(gone);
-                Assert.Equal(ProcessKind.Unknown, adapter.GetProcessKind(gone));
+            var e = new ProcessCreatedEventArgs(created);
+            adapter.OnProcessCreated(e);
+            Assert.Equal(ProcessKind.CommandPrompt, e.Kind);
+            Assert.Equal(ProcessKind.CommandPrompt, adapter.GetProcessKind(created));
+            Stop(created);
 
-                adapter.WriteLog(created, "/srv/share/a.txt", "", FileAction.Open);
-                fac.Deactivate();
-                adapter.WriteLog(created, "/srv/share/a.txt", "", FileAction.Open);
-            }
-            finally
-            {
-                fac.Deactivate();
-                Stop(created);
-            }
-
-            // The table was cleared, so the process was looked up anew.
-            Assert.Equal(1, exited);
-            Assert.Equal(2, seen.Count);
-            Assert.NotSame(seen[0], seen[1]);
+            Stop(gone);
+            Assert.Equal(ProcessKind.Unknown, adapter.GetProcessKind(gone));
         }
 
         [Fact]

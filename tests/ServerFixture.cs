@@ -31,7 +31,7 @@ namespace Link.EFAM.Tests
             return new Credential { ServerUrl = Url, UserId = userId };
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             m_server.Stop();
         }

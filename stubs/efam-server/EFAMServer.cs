@@ -137,6 +137,9 @@ namespace Link.EFAM.Stubs.Server
                 writer.WriteEndElement();
             }
 
+            // Each call on a connection of its own: Mono's client and listener do not agree on
+            // reusing one.
+            context.Response.KeepAlive = false;
             context.Response.ContentType = "application/soap+xml; charset=utf-8";
             context.Response.ContentLength64 = body.Length;
             context.Response.OutputStream.Write(body.ToArray(), 0, (int)body.Length);

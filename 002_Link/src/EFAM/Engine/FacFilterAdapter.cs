@@ -143,14 +143,16 @@ namespace Link.EFAM.Engine
 				if ( processInfo == null )
 					return new FileAccessRights();
 
+				// The steps below change only this call's copy, never the rights in the cache.
+				permission = permission.Clone();
+
 				// A process may delete or rename a file it created itself even where the folder
 				// rule denies it; Explorer and Acrobat Reader never get this, and directories
 				// never do.
 				if ( processInfo.Kind != ProcessKind.Explorer && processInfo.Kind != ProcessKind.AcrobatReader &&
 					! isDir && processInfo.CreatedFiles.Contains( path.ToLower() ) )
 				{
-					// Granted on the shared cached object, so the widened rights stay in the cache
-					// for this directory and reach every later caller of any process.
+					// Granted on this call's copy, so the widened rights reach no other caller.
 					permission.AllowDelete = true;
 					permission.AllowRename = true;
 
