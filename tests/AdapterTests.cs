@@ -25,7 +25,6 @@ namespace Link.EFAM.Tests
         public readonly FileAccessControl Control;
         public readonly FilterTests.Behavior Behavior = new FilterTests.Behavior();
         public readonly IFacFilterAdapter Adapter;
-        public readonly int Before = FilterTests.StartProgram("cmd.exe");
 
         public AdapterFixture()
         {
@@ -51,7 +50,6 @@ namespace Link.EFAM.Tests
         public override void Dispose()
         {
             Control.Deactivate();
-            FilterTests.Stop(Before);
             base.Dispose();
         }
     }

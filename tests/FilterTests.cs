@@ -101,6 +101,7 @@ namespace Link.EFAM.Tests
             var behavior = new Behavior { Operator = OperatorOf(fac) };
             fac.Behavior = behavior;
             var shares = new List<string> { "/srv/share", "/srv/docs" };
+            int before = StartProgram("cmd.exe");
 
             fac.Activate(shares);
             FacFilterOperator op = FacFilterOperator.Active;
@@ -128,6 +129,10 @@ namespace Link.EFAM.Tests
             Assert.Equal(5, op.RequestCount);
             Assert.True(op.UseRecycleBin);
             Assert.False(op.AllowSaveAs);
+
+            // Registered when the workers started, so still known after it exits.
+            Stop(before);
+            Assert.Equal(ProcessKind.CommandPrompt, adapter.GetProcessKind(before));
 
             var seen = new List<ProcessInfo>();
             behavior.Report = false;
@@ -161,10 +166,6 @@ namespace Link.EFAM.Tests
             IFacFilterAdapter adapter = m_engine.Adapter;
             int created = StartProgram("cmd.exe");
             int gone = StartProgram("explorer.exe");
-
-            // Registered when the workers started, so still known after it exits.
-            Stop(m_engine.Before);
-            Assert.Equal(ProcessKind.CommandPrompt, adapter.GetProcessKind(m_engine.Before));
 
             var e = new ProcessCreatedEventArgs(created);
             adapter.OnProcessCreated(e);
