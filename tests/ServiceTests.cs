@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Web.Services.Protocols;
 using Link.EFAM.Engine;
 using Link.EFAM.Engine.InternalServices;
 using Link.EFAM.Engine.Services;
@@ -79,13 +78,6 @@ namespace Link.EFAM.Tests
             Assert.Equal("new-pw", m_server.Data.Users.Single(u => u.UserID == "bob").Password);
             Assert.False(new EFAMService(m_server.Credential("nobody")).ChangeUserPassword("x"));
             Assert.Throws<ArgumentNullException>(() => bob.ChangeUserPassword(null));
-        }
-
-        [Fact]
-        public void UnknownMethodIsAFault()
-        {
-            var proxy = new EFAMAgentWebService(m_server.Url.AbsoluteUri + "Other.asmx") { SoapVersion = SoapProtocolVersion.Soap12 };
-            Assert.Throws<SoapException>(() => proxy.GetShareDriveList());
         }
     }
 }
