@@ -18,7 +18,7 @@ namespace Link.EFAM.Engine
         private static ProcessInfoManager m_instance = null;
 
         private Dictionary<Int32, ProcessInfo> m_data;
-        private Dictionary<String, ProcessKind> m_kindDic;
+        private ProcessKindDictionary m_kindDic;
 
         private Object m_syncObject;
 
@@ -27,7 +27,7 @@ namespace Link.EFAM.Engine
             m_data = new Dictionary<Int32, ProcessInfo>(128);
             // Names match without regard to case, so "WmiPrvSE.exe" and "wmiprvse.exe" give the
             // same kind.
-            m_kindDic = new Dictionary<String, ProcessKind>(128, StringComparer.OrdinalIgnoreCase);
+            m_kindDic = new ProcessKindDictionary();
             // Every read and write of m_data goes through this lock. m_kindDic is filled only when
             // the instance is first made and is only read after that.
             m_syncObject = ((ICollection)m_data).SyncRoot;
