@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 using System.Security;
 using System.Security.Permissions;
 
@@ -35,8 +36,10 @@ namespace Link.EFAM.Engine
 
         /// <summary>
         /// Makes the single instance and fills the kind table on the first call. Later calls return
-        /// the same instance.
+        /// the same instance. Calls run one at a time, so no caller gets the instance before its
+        /// table is filled.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static ProcessInfoManager GetProcessInfoManager()
         {
             if (m_instance == null)
