@@ -108,8 +108,9 @@ namespace Link.EFAM.Engine
         }
 
         /// <summary>
-        /// Returns the stored entry or creates one. If an ArgumentException is thrown, the method
-        /// returns null, so callers must check for null.
+        /// Returns the stored entry or creates one. If the process is gone (ArgumentException) or
+        /// exits while it is read (InvalidOperationException), the method returns null, so callers
+        /// must check for null.
         /// </summary>
         public ProcessInfo Get(Int32 processId)
         {
@@ -131,6 +132,9 @@ namespace Link.EFAM.Engine
             catch (ArgumentException)
             {
                 //NOTE :: Remains exception in case of source collection is changing.
+            }
+            catch (InvalidOperationException)
+            {
             }
 
             return processInfo;
