@@ -279,7 +279,7 @@ namespace Link.SELBERIX.Win32
 		{
 			StringBuilder stringBuilder = new StringBuilder();
 			string path = null;
-			// One 1024-character buffer is reused by all three calls, and each call overwrites its
+			// One 1024-character buffer is reused by every call, and each call overwrites its
 			// contents.
 			int bufferSize = 1024;
 			stringBuilder.Capacity = bufferSize;
@@ -306,26 +306,27 @@ namespace Link.SELBERIX.Win32
 				string volumeName = null;
 				string dosName = null;
 
-				bool success = false;
-				success = GetVolumePathName(ntPath, stringBuilder, bufferSize);
-				if (success == false)
+				// QueryDosDevice maps each drive, e.g. "C:", to its device name, such as
+				// "\Device\HarddiskVolume2". The drive whose device name begins the image path
+				// replaces it there; a path on no lettered drive is returned as it is.
+				path = ntPath;
+				foreach (string driveName in Environment.GetLogicalDrives())
 				{
-					throw new Win32Exception();
+					volumeName = driveName.Substring(0, 2);
+					result = QueryDosDevice(volumeName, stringBuilder, bufferSize);
+
+					if (result == 0)
+					{
+						throw new Win32Exception();
+					}
+
+					dosName = stringBuilder.ToString();
+					if (ntPath.StartsWith(dosName + @"\", StringComparison.OrdinalIgnoreCase))
+					{
+						path = volumeName + ntPath.Substring(dosName.Length);
+						break;
+					}
 				}
-
-				// The first two characters are taken as the drive, e.g. "C:". QueryDosDevice maps
-				// it to its device name, such as "\Device\HarddiskVolume2", which is then replaced
-				// by "C:" in the image path.
-				volumeName = stringBuilder.ToString(0, 2);
-				result = QueryDosDevice(volumeName, stringBuilder, bufferSize);
-
-				if (result == 0)
-				{
-					throw new Win32Exception();
-				}
-
-				dosName = stringBuilder.ToString();
-				path = ntPath.Replace(dosName, volumeName);
 			}
 
 			return path;
