@@ -46,7 +46,7 @@ namespace Link.SELBERIX.Collections
 		/// <see cref="NameObjectCollection"/>이 수정되지 않음을 지정합니다.
 		/// </param>
 		public NameObjectCollection(IDictionary dic, bool readOnly)
-			: base(dic.Count)
+			: base(dic == null ? 0 : dic.Count)
 		{
 			if (dic == null)
 			{
@@ -142,9 +142,9 @@ namespace Link.SELBERIX.Collections
 				throw new ArgumentNullException("name");
 			}
 
-			// A key whose stored value is null passes this check, since BaseGet returns null for
-			// it too.
-			if (BaseGet(name) != null)
+			// BaseGet returns null for a key stored with a null value too, so the keys are searched
+			// as well, ignoring case as the collection does.
+			if (BaseGet(name) != null || Array.Exists(BaseGetAllKeys(), key => string.Equals(key, name, StringComparison.InvariantCultureIgnoreCase)))
 			{
 				throw new ArgumentException(LProf.Error_AlreadyAddedInCollection, "name");
 			}
