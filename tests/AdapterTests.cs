@@ -200,6 +200,7 @@ namespace Link.EFAM.Tests
             Assert.Equal("Read, Write, ListDirectory", Rights(Share + "/group/x", true));
             Assert.Equal("Read, ListDirectory", Rights(Share + "/team/x", true));
 
+            Assert.Equal("None", Rights("/tmp/efam/archive/group/x", true));
             m_adapter.WriteLog(m_self, Share + "/group", "/tmp/efam/archive/group", FileAction.MoveDirectory);
             Assert.Equal("Read, Write, ListDirectory", Rights("/tmp/efam/archive/group/x", true));
 

@@ -295,7 +295,8 @@ namespace Link.EFAM.Engine
 
 				case FileAction.MoveDirectory:
 					// 경로 이동시 정책 이동
-					AccessManager.GetManager().OnDirectoryMoved( newPath, path );
+					if ( AccessManager.GetManager().OnDirectoryMoved( newPath, path ) )
+						PermissionCache.GetPermissionCache().Clear();
 					break;
 			}
 

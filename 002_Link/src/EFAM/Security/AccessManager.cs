@@ -138,11 +138,11 @@ namespace Link.EFAM.Security
 		}
 
 		/// <summary>
-		/// The rules follow a folder that was moved from oldPath to newPath.
+		/// The rules follow a folder that was moved from oldPath to newPath; true when any moved.
 		/// </summary>
-		public void OnDirectoryMoved(String newPath, String oldPath)
+		public Boolean OnDirectoryMoved(String newPath, String oldPath)
 		{
-			Rename(oldPath, newPath);
+			return Rename(oldPath, newPath);
 		}
 
 		/// <summary>
