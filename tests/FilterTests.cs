@@ -179,8 +179,7 @@ namespace Link.EFAM.Tests
             // Exited while it is read: Mono still finds an id whose Process object it holds, then
             // cannot read the name.
             int ended = Process.Start(new ProcessStartInfo("/bin/true") { UseShellExecute = false }).Id;
-            for (int i = 0; i < 250 && Directory.Exists("/proc/" + ended); i++)
-                Thread.Sleep(20);
+            Stop(ended);
             Assert.Equal(ProcessKind.Unknown, adapter.GetProcessKind(ended));
         }
 
