@@ -101,7 +101,7 @@ namespace Link.EFAM.Engine
 
             if (m_tracing.Enabled)
             {
-                Trace.WriteLine(String.Format("[EFAM] {0} [{1}] process is added.", (Object)newProcessInfo, newProcessInfo.Kind));
+                Trace.WriteLine(String.Format("[EFAM] {0} [{1}] process is added.", newProcessInfo, newProcessInfo.Kind));
             }
 
             return newProcessInfo;
@@ -150,7 +150,7 @@ namespace Link.EFAM.Engine
                 // does nothing.
                 if (m_tracing.Enabled && m_data.TryGetValue(processId, out removeTarget))
                 {
-                    Trace.WriteLine(String.Format("[EFAM] {0} process is removed.", (Object)removeTarget));
+                    Trace.WriteLine(String.Format("[EFAM] {0} process is removed.", removeTarget));
                 }
 
                 m_data.Remove(processId);

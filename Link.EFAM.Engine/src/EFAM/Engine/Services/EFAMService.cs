@@ -90,7 +90,7 @@ namespace Link.EFAM.Engine.Services
                 }
 
                 // For example, drive name "*" with share name "docs" gives the key "*$docs".
-                lookupKey = sharedDrive.DriveName + "$" + ((NetworkDrive)sharedDrive).ShareName;
+                lookupKey = sharedDrive.DriveName + "$" + sharedDrive.ShareName;
 
                 if (!sharedDriveDictionary.ContainsKey(lookupKey))
                 {
