@@ -47,9 +47,7 @@ namespace Link.EFAM.Common
 
         public override string ToString()
         {
-            string str = null;
-            str = string.Format("Path: {0}  {1}", m_path, m_fileRights);
-            return str;
+            return string.Format("Path: {0}  {1}", m_path, m_fileRights);
         }
 
     }

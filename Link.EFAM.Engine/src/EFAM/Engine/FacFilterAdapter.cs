@@ -342,12 +342,9 @@ namespace Link.EFAM.Engine
 
 				if ( m_behavior != null )
 				{
-					bool cancel = false;
-
 					// A behavior returning false stops the report to the server, but the rule and
 					// list changes above have already been made.
-					cancel = ! m_behavior.OnWriteLog( processInfo, path, newPath, action );
-					if ( cancel == true )
+					if ( ! m_behavior.OnWriteLog( processInfo, path, newPath, action ) )
 						return;
 				}
 			}

@@ -65,11 +65,9 @@ namespace Link.EFAM.Engine
 
             set
             {
-                int kindv = (int)value;
-
                 // Every value that ProcessKind defines is accepted.
                 if (!Enum.IsDefined(typeof(ProcessKind), value))
-                    throw new InvalidEnumArgumentException("value", kindv, typeof(ProcessKind));
+                    throw new InvalidEnumArgumentException("value", (int)value, typeof(ProcessKind));
 
                 m_kind = value;
             }
@@ -175,11 +173,7 @@ namespace Link.EFAM.Engine
 
         public override string ToString()
         {
-            string info = null;
-
-            info = string.Format("{0} (PID {1})", m_fileName, m_processId);
-
-            return info;
+            return string.Format("{0} (PID {1})", m_fileName, m_processId);
         }
 
         private Process m_process;

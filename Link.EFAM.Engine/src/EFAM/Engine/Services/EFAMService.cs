@@ -108,11 +108,7 @@ namespace Link.EFAM.Engine.Services
                 throw new ArgumentNullException("newPassword");
             }
 
-            Boolean result = false;
-
-            result = m_webService.ChangePwd(m_crypto.Encrypt(m_credential.UserId), m_crypto.Encrypt(newPassword));
-
-            return result;
+            return m_webService.ChangePwd(m_crypto.Encrypt(m_credential.UserId), m_crypto.Encrypt(newPassword));
         }
 
         /// <summary>
@@ -251,8 +247,6 @@ namespace Link.EFAM.Engine.Services
 
         public FileLog[] SearchLog(String fileName, String action, String beginDate, String endDate)
         {
-            FileLog[] logs = null;
-
             // Null filters are sent as empty strings. Other values are trimmed before they are
             // sent.
             fileName = fileName is null ? String.Empty : fileName.Trim();
@@ -260,18 +254,12 @@ namespace Link.EFAM.Engine.Services
             beginDate = beginDate is null ? String.Empty : beginDate.Trim();
             endDate = endDate is null ? String.Empty : endDate.Trim();
 
-            logs = m_webService.GetFileLogList("", m_credential.UserId, fileName, action, beginDate, endDate);
-
-            return logs;
+            return m_webService.GetFileLogList("", m_credential.UserId, fileName, action, beginDate, endDate);
         }
 
         public ServerProfile GetAgentProfile()
         {
-            ServerProfile profile = null;
-
-            profile = m_webService.getServerProfile();
-
-            return profile;
+            return m_webService.getServerProfile();
         }
 
         public String[] GetFixedFolders()
@@ -286,11 +274,7 @@ namespace Link.EFAM.Engine.Services
                 throw new ArgumentNullException("path");
             }
 
-            UserInfo[] managers = null;
-
-            managers = m_webService.GetManagerList(path);
-
-            return managers;
+            return m_webService.GetManagerList(path);
         }
     }
 }
