@@ -24,6 +24,8 @@ namespace Link.SELBERIX.ServiceProcess
 
 		private const int SERVICE_ALL_ACCESS = 0xF01FF;
 
+		private const int SERVICE_FILE_SYSTEM_DRIVER = 0x00000002;
+
 		private const int DELETE = 0x10000;
 
 		// Win32 errors
@@ -241,7 +243,7 @@ namespace Link.SELBERIX.ServiceProcess
 				// password is passed, as for driver services. A null GroupName puts the service in
 				// no load order group.
 				hService = CreateService(m_hSCManager, m_serviceName, m_serviceName, SERVICE_ALL_ACCESS,
-					SC_MANAGER_CREATE_SERVICE, 1, 0x00000001, fileName, m_groupName, IntPtr.Zero,
+					SERVICE_FILE_SYSTEM_DRIVER, 1, 0x00000001, fileName, m_groupName, IntPtr.Zero,
 					"FltMgr\0\0", null, null);
 
 				if (hService == IntPtr.Zero)
